@@ -1,0 +1,53 @@
+using System;
+
+using ArcGIS.Desktop.Framework.Contracts;
+
+namespace ArcGis_Pro_Connect
+{
+    /// <summary>
+    /// Bearing Tool command class.
+    /// </summary>
+    public class BearingTool : Button
+    {
+        /// <summary>
+        /// The operation name for this tool.
+        /// </summary>
+        public const string ToolName = "BearingTool";
+
+        private readonly IJallenexModule module;
+
+        /// <summary>
+        /// Construct the Bearing Tool.
+        /// </summary>
+        public BearingTool()
+        {
+            module = JallenexModule.Current;
+        }
+
+        /// <summary>
+        /// Gets or sets whether this tool is selected.
+        /// </summary>
+        public bool Selected
+        {
+            get { return IsChecked; }
+            set { IsChecked = value; }
+        }
+
+        protected override void OnClick()
+        {
+            try
+            {
+                module.InvokeTool(ToolName);
+            }
+            catch (Exception ex)
+            {
+                module.ProcessUnhandledException(ex);
+            }
+        }
+
+        protected override void OnUpdate()
+        {
+            Enabled = module.LoginStatus;
+        }
+    }
+}

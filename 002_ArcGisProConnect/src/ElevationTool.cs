@@ -1,0 +1,54 @@
+using System;
+
+using ArcGIS.Desktop.Framework.Contracts;
+
+namespace ArcGis_Pro_Connect
+{
+    /// <summary>
+    /// Elevation Tool command class.
+    /// </summary>
+    public class ElevationTool : Button
+    {
+        /// <summary>
+        /// The operation name for this tool.
+        /// </summary>
+        public const string ToolName = "ElevationTool";
+
+        private readonly IJallenexModule module;
+        
+      
+        /// <summary>
+        /// Construct the Elevation Tool.
+        /// </summary>
+        public ElevationTool()
+        {
+            module = JallenexModule.Current;
+        }
+
+        /// <summary>
+        /// Gets or sets whether this tool is selected.
+        /// </summary>
+        public bool Selected
+        {
+            get { return IsChecked; }
+            set { IsChecked = value; }
+        }
+
+        protected override void OnClick()
+        {
+            try
+            {
+                module.InvokeTool(ToolName);                
+            }
+            catch (Exception ex)
+            {
+                module.ProcessUnhandledException(ex);
+            }
+        }
+
+        protected override void OnUpdate()
+        {
+            Enabled = module.LoginStatus;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ArcGis_Pro_Connect
+{
+    public interface ITermsAndConditions
+    {
+        bool EnforceTermsAndConditions();
+    }
+}
