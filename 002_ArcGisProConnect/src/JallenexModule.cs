@@ -18,7 +18,7 @@ using ArcGISProCommon;
 
 namespace ArcGis_Pro_Connect
 {
-	internal class JallenexModule : Module, IJallenexModule, IDisposable
+	internal class JallenexModule : ArcGIS.Desktop.Framework.Contracts.Module, IJallenexModule, IDisposable
     {
         #region Constants
 

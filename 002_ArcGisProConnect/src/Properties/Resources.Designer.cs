@@ -108,7 +108,7 @@ namespace ArcGis_Pro_Connect.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to See add-on help page for details..
+        ///   Looks up a localized string similar to Call us on {0}, or go to {1} to download the latest version of this add-on and its User Guide..
         /// </summary>
         internal static string HowToUpgrade {
             get {
