@@ -20,6 +20,8 @@ namespace ArcGis_Pro_Connect
 
         bool LoginStatus { get; }
 
+        bool AddImageEnabled { get; }
+
         string ProductName { get; }
 
         Settings Settings { get; }

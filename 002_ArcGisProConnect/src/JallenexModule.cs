@@ -120,6 +120,11 @@ namespace ArcGis_Pro_Connect
 
         public bool LoginInProgress { get; private set; }
 
+        /// <summary>
+        /// Whether the page has enabled adding its image to the map.
+        /// </summary>
+        public bool AddImageEnabled { get; private set; }
+
         public virtual string ProductName => ((AssemblyProductAttribute) Attribute.GetCustomAttribute(
             Assembly.GetExecutingAssembly(), typeof(AssemblyProductAttribute), false)).Product;
 
@@ -205,13 +210,13 @@ namespace ArcGis_Pro_Connect
 
         }
         /// <summary>
-        /// ShowDialog blocks until the progress form closes, so the progress value and the export
-        /// call run only afterwards.
+        /// The progress form is shown without blocking, so the progress and the export start at
+        /// once; ExportImageHandler hides it.
         /// </summary>
         public void BeginExportImage()
         {
             progressBar = new UI.ProgressBarForm();
-            progressBar.ShowDialog();
+            progressBar.Show();
             SetProgressBarValue(10);
             ImageViewer.ExportWithTrailers();
         }
@@ -490,6 +495,11 @@ namespace ArcGis_Pro_Connect
             LoginStatus = false;
         }
 
+        public void EnableAddImage(object sender, EnableAddImageEventArgs args)
+        {
+            AddImageEnabled = string.Compare(args.EnableAddImage, "true", StringComparison.OrdinalIgnoreCase) == 0;
+        }
+
         /// <summary>
         /// The map point is built on the queued task while the image orientation is read and
         /// applied at the same time; both must finish before the handler returns.
@@ -647,6 +657,7 @@ namespace ArcGis_Pro_Connect
             ViewerEventHandler.ImageLoadedEvent += ImageLoadedEvent;
             ViewerEventHandler.LoginSuccessEvent += LoginSuccess;
             ViewerEventHandler.LogoutSuccessEvent += LogoutSuccess;
+            ViewerEventHandler.EnableAddImage += EnableAddImage;
         }
 
         private void HideImageViewer()

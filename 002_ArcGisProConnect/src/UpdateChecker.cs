@@ -43,7 +43,7 @@ namespace ArcGis_Pro_Connect
         {
             if (_latestVersion == null)
             {
-                var url = "https://updates.example/update/arcProUpdates.txt";
+                var url = GetVersionUrl();
                 var responseText = await _httpWrapper.GetAsync(url);
                 _latestVersion = GetVersionNumber(responseText);
             }
@@ -97,8 +97,7 @@ namespace ArcGis_Pro_Connect
                 throw new ArgumentException(string.Format("'{0}' and '{1}' are not the same length.", version1, version2));
             }
 
-            // The last field is never compared, so 1.2.3 and 1.2.9 count as equal.
-            for (var i = 0; i < (fields1.Length - 1); i++)
+            for (var i = 0; i < fields1.Length; i++)
             {
                 if (fields1[i] < fields2[i]) return -1;
                 if (fields1[i] > fields2[i]) return 1;

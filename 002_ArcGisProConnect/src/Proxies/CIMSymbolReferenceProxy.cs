@@ -31,7 +31,7 @@ namespace ArcGis_Pro_Connect.Proxies
         /// </summary>
         public static CIMSymbolReference GetProxyTarget(this ICIMSymbolReference proxy)
         {
-	        return ((CIMSymbolReferenceProxy) proxy).Target;
+	        return ((CIMSymbolReferenceProxy) proxy)?.Target;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace ArcGis_Pro_Connect.Proxies
         /// </summary>
         public static SpatialReference GetProxyTarget(this ISpatialReference proxy)
         {
-	        return ((SpatialReferenceProxy) proxy).Target;
+	        return ((SpatialReferenceProxy) proxy)?.Target;
         }
     }
 }
