@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ArcGIS.Core.CIM;
@@ -15,8 +14,8 @@ using ArcGIS.Desktop.Framework;
 using ArcGIS.Desktop.Framework.Contracts;
 using ArcGIS.Desktop.Framework.Threading.Tasks;
 using ArcGIS.Desktop.Mapping;
-using ArcGISCommon;
 using ArcGis_Pro_Connect;
+using ArcGis_Pro_Connect.Proxies;
 
 namespace ArcGISPro
 {
@@ -131,7 +130,7 @@ namespace ArcGISPro
         /// </summary>
         private async Task OpenAsync(double longitude, double latitude)
         {
-            var module = (IJallenexModule) FrameworkApplication.FindModule(ModuleId);
+            var module = (JallenexModule) FrameworkApplication.FindModule(ModuleId);
             if (!_coordToolActive)
             {
                 _coordToolActive = true;
@@ -158,8 +157,8 @@ namespace ArcGISPro
 
                 checkForUpdatesTask = module.CheckForUpdatesAsync();
                 var mapPoint = await mapPointTask;
-                await module.MarkLocationOnMap(NewMapPointProxy(mapPoint));
-                if (module.ImageViewerInitialized || (bool) module.GetType().GetProperty("LoginInProgress").GetValue(module))
+                await module.MarkLocationOnMap(new MapPointProxy(mapPoint));
+                if (module.ImageViewerInitialized || module.LoginInProgress)
                 {
                     module.DisplayImageViewer();
                     mapPoint = await mapPointTask;
@@ -185,13 +184,6 @@ namespace ArcGISPro
             {
                 await checkForUpdatesTask;
             }
-        }
-
-        private static IMapPoint NewMapPointProxy(MapPoint mapPoint)
-        {
-            var type = typeof(IViewerDockpaneView).Assembly.GetType("ArcGis_Pro_Connect.Proxies.MapPointProxy", true);
-            return (IMapPoint) Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                null, new object[] { mapPoint }, null);
         }
 
         #endregion
@@ -314,6 +306,8 @@ namespace ArcGISPro
                     _print("page: overlay " + overlay);
                 }
             }
+
+            Program.PrintOpenDialog();
         }
 
         private void OnPanePropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -15,13 +15,24 @@ namespace ArcGISPro
     public static class Program
     {
         private static readonly object PrintLock = new object();
-        private static readonly List<Task> Running = new List<Task>();
+        private static readonly List<(Task Task, int Modals)> Running = new List<(Task Task, int Modals)>();
         private static SynchronizationContext _ui;
         private static Host _host;
         private static DialogWatcher _dialogs;
 
         /// <summary>Prints the forms opened or closed since the last look; call on the UI thread.</summary>
         public static void CheckDialogs() => _dialogs?.Check();
+
+        /// <summary>Prints the open dialog and the texts of its controls; call on the UI thread.</summary>
+        public static void PrintOpenDialog()
+        {
+            var form = DialogWatcher.Current;
+            if (form != null)
+            {
+                Print($"dialog open: \"{form.Text}\"");
+                _dialogs.PrintControls(form);
+            }
+        }
 
         /// <summary>Writes one line of output, from any thread.</summary>
         public static void Print(string line)
@@ -101,9 +112,11 @@ namespace ArcGISPro
         private static void Start(string line)
         {
             var source = new TaskCompletionSource<bool>();
+            int modals = 0;
+            _ui.Send(_ => modals = _dialogs.Check(), null);
             lock (Running)
             {
-                Running.Add(source.Task);
+                Running.Add((source.Task, modals));
             }
 
             _ui.Post(async _ =>
@@ -125,7 +138,8 @@ namespace ArcGISPro
 
         /// <summary>
         /// Waits until every command has finished and the add-in's queued work and the page's
-        /// callbacks have gone quiet, or until a modal dialog waits for an answer.
+        /// callbacks have gone quiet, or until a modal dialog waits for an answer: then only the
+        /// commands given while it is open have to finish, those under it wait for it.
         /// </summary>
         private static void Settle()
         {
@@ -134,18 +148,18 @@ namespace ArcGISPro
             while (DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(20);
-                bool modalOpen = false;
-                _ui.Send(_ => modalOpen = _dialogs.Check(), null);
-                if (modalOpen)
-                {
-                    return;
-                }
-
+                int modals = 0;
+                _ui.Send(_ => modals = _dialogs.Check(), null);
                 bool commandsDone;
                 lock (Running)
                 {
-                    Running.RemoveAll(t => t.IsCompleted);
-                    commandsDone = Running.Count == 0;
+                    Running.RemoveAll(r => r.Task.IsCompleted);
+                    commandsDone = Running.All(r => r.Modals < modals);
+                }
+
+                if (modals > 0 && commandsDone)
+                {
+                    return;
                 }
 
                 long activity = QueuedTask.Started + _host.PageCallbacks;
@@ -157,8 +171,8 @@ namespace ArcGISPro
 
                 // A round trip through the UI queue runs what was posted before it; quiet twice in
                 // a row also covers a continuation posted just after its work item finished.
-                _ui.Send(_ => modalOpen = _dialogs.Check(), null);
-                bool quiet = QueuedTask.Pending == 0 && activity == QueuedTask.Started + _host.PageCallbacks && !modalOpen;
+                _ui.Send(_ => modals = _dialogs.Check(), null);
+                bool quiet = QueuedTask.Pending == 0 && activity == QueuedTask.Started + _host.PageCallbacks && modals == 0;
                 quietRounds = quiet ? quietRounds + 1 : 0;
                 if (quietRounds == 2)
                 {
@@ -196,19 +210,15 @@ namespace ArcGISPro
             }
         }
 
-        /// <summary>Prints forms opened or closed since the last check; returns whether a modal one is open.</summary>
-        public bool Check()
+        /// <summary>Prints forms opened or closed since the last check; returns how many modal ones are open.</summary>
+        public int Check()
         {
             var visible = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
             foreach (var form in visible.Where(f => !_shown.ContainsKey(f)))
             {
                 _shown[form] = form.Text;
                 _print($"dialog shown: \"{form.Text}\"{(form.Modal ? " (modal)" : string.Empty)}");
-                foreach (var control in AllControls(form).Where(c => !string.IsNullOrWhiteSpace(c.Text)))
-                {
-                    string text = control.Text.Replace("\r", string.Empty).Replace("\n", " | ");
-                    _print($"  {control.GetType().Name} {control.Name}: {(text.Length > 160 ? text.Substring(0, 160) + "..." : text)}");
-                }
+                PrintControls(form);
             }
 
             foreach (var form in _shown.Keys.Where(f => !visible.Contains(f)).ToList())
@@ -217,7 +227,17 @@ namespace ArcGISPro
                 _shown.Remove(form);
             }
 
-            return visible.Any(f => f.Modal);
+            return visible.Count(f => f.Modal);
+        }
+
+        /// <summary>Prints the texts of the form's controls as they are now.</summary>
+        public void PrintControls(Form form)
+        {
+            foreach (var control in AllControls(form).Where(c => c.Visible && !string.IsNullOrWhiteSpace(c.Text)))
+            {
+                string text = control.Text.Replace("\r", string.Empty).Replace("\n", " | ");
+                _print($"  {control.GetType().Name} {control.Name}: {(text.Length > 160 ? text.Substring(0, 160) + "..." : text)}");
+            }
         }
 
         /// <summary>The controls of the form, depth first, in their order.</summary>
