@@ -102,7 +102,8 @@ namespace ArcGISPro
                 case "close":
                     _coordToolActive = false;
                     FrameworkApplication.EventAggregator.GetEvent<ProjectClosedEvent>().Broadcast(new ProjectEventArgs(new Project("Project")));
-                    _print("project closed");
+                    MapView.Active = null;
+                    _print("project closed, no map view is open");
                     break;
                 case "show":
                     Show();
@@ -275,15 +276,22 @@ namespace ArcGISPro
 
         private void Show()
         {
-            var camera = View.Camera;
-            _print($"map: centre {LonLat(View.Extent.Center)}, heading {camera.Heading}, extent {View.Extent.Width:F0} x {View.Extent.Height:F0} m");
+            if (View == null)
+            {
+                _print("map: no map view is open");
+            }
+            else
+            {
+                _print($"map: centre {LonLat(View.Extent.Center)}, heading {View.Camera.Heading}, extent {View.Extent.Width:F0} x {View.Extent.Height:F0} m");
+            }
+
             foreach (var layer in _map.Layers)
             {
                 var selected = _map.GetSelection().Where(s => s.Key == layer).SelectMany(s => s.Value);
                 _print($"map: layer {Describe(layer)}, {(layer.IsVisible ? "visible" : "hidden")}, selected [{string.Join(", ", selected)}]");
             }
 
-            foreach (var overlay in View.Overlays)
+            foreach (var overlay in View?.Overlays ?? Enumerable.Empty<MapOverlay>())
             {
                 _print("map: overlay " + Describe(overlay));
             }
