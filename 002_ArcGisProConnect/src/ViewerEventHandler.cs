@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using ArcGISCommon;
 
@@ -19,12 +20,12 @@ namespace ArcGis_Pro_Connect
         {
             if (LocationEvent != null)
             {
-                // Parsed with the current culture, so "12.5" fails or misreads under a
-                // comma-decimal locale; a non-number or null string throws or becomes 0.
+                // The page writes numbers with a "." decimal point, whatever the user's locale; a
+                // non-number or null string throws or becomes 0.
                 var center = new Coord2D<double>
                 {
-                    X = System.Convert.ToDouble(x),
-                    Y = System.Convert.ToDouble(y)
+                    X = System.Convert.ToDouble(x, CultureInfo.InvariantCulture),
+                    Y = System.Convert.ToDouble(y, CultureInfo.InvariantCulture)
                 };
 
                 // Exceptions from parsing or from handlers go back to the page's script call.
