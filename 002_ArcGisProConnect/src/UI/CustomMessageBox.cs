@@ -76,14 +76,17 @@ namespace ArcGis_Pro_Connect.UI
         /// Sizes a label to its text wrapped at the given width. Label auto-sizing does not wrap
         /// under Mono, so the size is measured here.
         /// </summary>
-        private static void FitText(Label label, int width)
+        internal static void FitText(Label label, int width)
         {
             Size size = TextRenderer.MeasureText(label.Text, label.Font, new Size(width - 8, 0),
                 TextFormatFlags.WordBreak);
             label.Size = new Size(size.Width + 8, size.Height + 4);
         }
 
-        private void Msglabel2_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        /// <summary>
+        /// Opens the data of a clicked link, a web or mail address.
+        /// </summary>
+        internal static void OpenLink(object sender, LinkLabelLinkClickedEventArgs e)
         {
             if (e.Link.LinkData is string link)
             {
@@ -111,7 +114,7 @@ namespace ArcGis_Pro_Connect.UI
                 AutoSize = false
             };
             msglabel2.Links.Clear();
-            msglabel2.LinkClicked += Msglabel2_LinkClicked;
+            msglabel2.LinkClicked += OpenLink;
 
             okButton = new Button
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using ArcGis_Pro_Connect.Properties;
@@ -50,8 +49,8 @@ namespace ArcGis_Pro_Connect.UI
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            FitText(introLabel, TextWidth);
-            FitText(furtherDetailsLabel, TextWidth);
+            CustomMessageBox.FitText(introLabel, TextWidth);
+            CustomMessageBox.FitText(furtherDetailsLabel, TextWidth);
             int fieldLeft = Gap + Math.Max(emailLabel.Width, phoneLabel.Width) + Gap / 2;
             introLabel.Location = new Point(Gap, Gap);
             emailLabel.Location = new Point(Gap, introLabel.Bottom + Gap);
@@ -66,29 +65,6 @@ namespace ArcGis_Pro_Connect.UI
         }
 
         #endregion Protected Methods
-
-        #region Private Methods
-
-        /// <summary>
-        /// Sizes a label to its text wrapped at the given width. Label auto-sizing does not wrap
-        /// under Mono, so the size is measured here.
-        /// </summary>
-        private static void FitText(Label label, int width)
-        {
-            Size size = TextRenderer.MeasureText(label.Text, label.Font, new Size(width - 8, 0),
-                TextFormatFlags.WordBreak);
-            label.Size = new Size(size.Width + 8, size.Height + 4);
-        }
-
-        private void ContactEmailLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
-        {
-            if (e.Link.LinkData is string link)
-            {
-                Process.Start(link);
-            }
-        }
-
-        #endregion Private Methods
 
         #region Layout
 
@@ -112,7 +88,7 @@ namespace ArcGis_Pro_Connect.UI
             };
             contactEmailLinkLabel.Links.Clear();
             contactEmailLinkLabel.Links.Add(0, Resources.ContactEmail.Length, "mailto:" + Resources.ContactEmail);
-            contactEmailLinkLabel.LinkClicked += ContactEmailLinkLabel_LinkClicked;
+            contactEmailLinkLabel.LinkClicked += CustomMessageBox.OpenLink;
 
             phoneLabel = new Label { Name = "phoneLabel", Text = "Phone:", AutoSize = true };
             contactPhoneLabel = new Label

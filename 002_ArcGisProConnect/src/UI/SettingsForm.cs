@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using ArcGISProCommon;
@@ -266,14 +265,6 @@ namespace ArcGis_Pro_Connect.UI
             CheckForUpdatesEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        private void DownloadLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
-        {
-            if (e.Link.LinkData is string link)
-            {
-                Process.Start(link);
-            }
-        }
-
         private void RunOnUiThread(Action action)
         {
             if (InvokeRequired)
@@ -336,7 +327,7 @@ namespace ArcGis_Pro_Connect.UI
                 Location = new Point(FieldLeft, 24 + 5 * RowHeight + 14),
                 Visible = false
             };
-            downloadLinkLabel.LinkClicked += DownloadLinkLabel_LinkClicked;
+            downloadLinkLabel.LinkClicked += CustomMessageBox.OpenLink;
             connectionGroup.Controls.Add(downloadLinkLabel);
 
             int columnTop = connectionGroup.Bottom + Gap;
