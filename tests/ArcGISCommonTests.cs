@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Threading;
+using System.Threading.Tasks;
 using ArcGIS.Core.Geometry;
 using ArcGIS.Desktop.Mapping;
 using ArcGis_Pro_Connect;
@@ -15,14 +16,14 @@ namespace ArcGisProConnect.Tests
     public class ArcGISCommonTests
     {
         [Fact]
-        public void CsvPairsAreLatitudeThenLongitudeInTheInvariantCulture()
+        public async Task CsvPairsAreLatitudeThenLongitudeInTheInvariantCulture()
         {
             MapView.Active = MapView.Active ?? new MapView(new Map("Map"));
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                var points = new LatLongCsvParser(new SpatialConverter()).CsvToPointsAsync("51.5,-0.12, 48.85,2.35,7", null).Result;
+                var points = await new LatLongCsvParser(new SpatialConverter()).CsvToPointsAsync("51.5,-0.12, 48.85,2.35,7", null);
 
                 Assert.Equal(2, points.Count);
                 var second = (MapPoint) GeometryEngine.Instance.Project(points[1].GetProxyTarget(), SpatialReferences.WGS84);

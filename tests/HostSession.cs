@@ -43,9 +43,27 @@ namespace ArcGisProConnect.Tests
         public string SettingsFile => Path.Combine(AppData, "Settings.xml");
 
         /// <summary>
-        /// Runs the host over these commands, then the extra ones, until it exits.
+        /// The user's locale, as LANG names it; the machine's when null.
+        /// </summary>
+        public string Language { get; set; }
+
+        /// <summary>
+        /// Runs the host over these commands, then the extra ones, until it exits. Xvfb now and
+        /// then refuses a connection while many windows open at once; the host then ends before
+        /// it starts the add-in, and is started again.
         /// </summary>
         public string Run(string[] commands, params string[] more)
+        {
+            string output = RunOnce(commands, more);
+            for (int tries = 1; tries < 3 && output.Contains("Could not open display"); tries++)
+            {
+                output = RunOnce(commands, more);
+            }
+
+            return output;
+        }
+
+        private string RunOnce(string[] commands, string[] more)
         {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ArcGISPro.exe") + "\"")
             {
@@ -56,6 +74,12 @@ namespace ArcGisProConnect.Tests
             };
             start.EnvironmentVariables["HOME"] = Home;
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
+            if (Language != null)
+            {
+                start.EnvironmentVariables["LANG"] = Language;
+                start.EnvironmentVariables["LC_ALL"] = Language;
+            }
+
             using (var process = Process.Start(start))
             {
                 Task<string> output = process.StandardOutput.ReadToEndAsync();

@@ -162,6 +162,17 @@ namespace ArcGisProConnect.Tests
             }
         }
 
+        [Fact]
+        public void ImageLocationIsReadTheSameInACommaDecimalLocale()
+        {
+            using (var session = new HostSession { Language = "de_DE.UTF-8" })
+            {
+                string output = session.Run(HostSession.Login, "show");
+
+                Assert.Contains("map: overlay MapPoint marker CIMPictureMarker angle 90 at -0.127600,51.507200", output);
+            }
+        }
+
         #endregion Map and image in step
     }
 }
