@@ -173,6 +173,18 @@ namespace ArcGisProConnect.Tests
             }
         }
 
+        [Fact]
+        public void FootprintSwitchesSavedBeforeTheViewerOpensTakeEffect()
+        {
+            using (var session = new HostSession())
+            {
+                string output = session.Run(new[] { "click ArcGis_Pro_Connect_SettingsButton", "set DisplayViewRegion false",
+                    "set DisplayFootprint false", "press Save" }.Concat(HostSession.Login).ToArray(), "show");
+
+                Assert.DoesNotContain("map: overlay Polyline", After(output, "show"));
+            }
+        }
+
         #endregion Map and image in step
     }
 }

@@ -781,8 +781,8 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// A null args is ignored. After reloading settings, overlays, units, extract options,
-        /// contours, compass and footprints are all reapplied.
+        /// A null args is ignored. After reloading settings, footprints are reapplied; overlays, units,
+        /// extract options, contours and compass only when there is a viewer.
         /// </summary>
         private async void OnSettingsChanged(object sender, EventArgs args)
         {
@@ -794,6 +794,12 @@ namespace ArcGis_Pro_Connect
                 }
 
                 LoadSettings();
+                await UpdateFootprintSettingsAsync();
+                if (ImageViewer == null)
+                {
+                    return; // the viewer's own settings are applied when the image loads
+                }
+
                 await DrawOverlaysAsync();
                 ImageViewer.SetUnits(Settings.Units);
                 ImageViewer.SetExtractOptions(Settings.RemoveExtractedOverlays, Settings.ExtractType,
@@ -807,8 +813,6 @@ namespace ArcGis_Pro_Connect
                 {
                     ImageViewer.HideCompass();
                 }
-
-                await UpdateFootprintSettingsAsync();
             }
             catch (Exception e)
             {
