@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 
 namespace ArcGisProConnect.Tests
@@ -99,18 +97,6 @@ namespace ArcGisProConnect.Tests
         public void Dispose()
         {
             Directory.Delete(Home, true);
-        }
-
-        /// <summary>
-        /// A free port on the loopback address.
-        /// </summary>
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -17,7 +18,7 @@ namespace ArcGisProConnect.Tests
         public VersionServer(string version)
         {
             Version = version;
-            Url = $"http://127.0.0.1:{HostSession.FreePort()}/";
+            Url = $"http://127.0.0.1:{FreePort()}/";
             _listener.Prefixes.Add(Url);
             _listener.Start();
             Task.Run(ServeAsync);
@@ -56,6 +57,18 @@ namespace ArcGisProConnect.Tests
         public void Dispose()
         {
             _listener.Close();
+        }
+
+        /// <summary>
+        /// A free port on the loopback address.
+        /// </summary>
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }
