@@ -30,6 +30,7 @@ namespace ArcGISPro
         private readonly Action<string> _print;
         private readonly Map _map = new Map("Map");
         private readonly Dictionary<string, FeatureLayer> _featureLayers = new Dictionary<string, FeatureLayer>();
+        private MapView _mapView;
         private ViewerPage _page;
         private DockPane _pane;
         private bool _coordToolActive;
@@ -47,7 +48,7 @@ namespace ArcGISPro
         /// <summary>Opens the map view and loads the add-in, as ArcGIS Pro does at start-up.</summary>
         public void Start()
         {
-            MapView.Active = new MapView(_map);
+            MapView.Active = _mapView = new MapView(_map);
             _map.LayerAdded += (sender, layer) => _print($"map: layer added: {Describe(layer)}");
             View.OverlayAdded += (sender, overlay) => _print("map: overlay added: " + Describe(overlay));
             View.OverlayRemoved += (sender, overlay) => _print("map: overlay removed: " + Describe(overlay));
@@ -78,11 +79,17 @@ namespace ArcGISPro
                     await OpenAsync(Number(args[0]), Number(args[1]));
                     break;
                 case "feature":
-                    AddFeature(args[0], args[1], args.Skip(2).Select(Point).ToList());
+                    AddFeature(args[0], args[1], string.Join(" ", args.Skip(2)).Split('/')
+                        .Select(part => part.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Point).ToList()).ToList());
                     break;
                 case "select":
-                    _map.SetSelection(_featureLayers[args[0]], new[] { long.Parse(args[1], CultureInfo.InvariantCulture) });
-                    _print($"map: selected {args[0]} #{args[1]}");
+                    _map.SetSelection(Enumerable.Range(0, args.Length / 2).ToDictionary(i => (MapMember) _featureLayers[args[2 * i]],
+                        i => new List<long> { long.Parse(args[2 * i + 1], CultureInfo.InvariantCulture) }));
+                    _print($"map: selected {string.Join(", ", Enumerable.Range(0, args.Length / 2).Select(i => $"{args[2 * i]} #{args[2 * i + 1]}"))}");
+                    break;
+                case "view":
+                    MapView.Active = args[0] == "map" ? _mapView : null;
+                    _print(MapView.Active == null ? "a layout view is active, no map view is" : "the map view is active");
                     break;
                 case "pan":
                     await View.PanToAsync(MapPointBuilder.CreateMapPoint(Number(args[0]), Number(args[1]), SpatialReferences.WGS84));
@@ -191,8 +198,10 @@ namespace ArcGISPro
 
         #region Map and page
 
-        private void AddFeature(string layerName, string kind, List<MapPoint> points)
+        /// <summary>Adds a feature of one or more parts (only a polyline takes several).</summary>
+        private void AddFeature(string layerName, string kind, List<List<MapPoint>> parts)
         {
+            var points = parts.SelectMany(part => part).ToList();
             if (!_featureLayers.TryGetValue(layerName, out FeatureLayer layer))
             {
                 layer = new FeatureLayer(layerName, SpatialReferences.WGS84, new CIMSimpleRenderer { Symbol = Symbol(kind).MakeSymbolReference() });
@@ -210,7 +219,9 @@ namespace ArcGISPro
                     shape = MultipointBuilder.CreateMultipoint(points);
                     break;
                 case "polyline":
-                    shape = PolylineBuilder.CreatePolyline(points);
+                    var builder = new PolylineBuilder(SpatialReferences.WGS84);
+                    parts.ForEach(builder.AddPart);
+                    shape = builder.ToGeometry();
                     break;
                 case "polygon":
                     shape = PolygonBuilder.CreatePolygon(points);
@@ -219,17 +230,20 @@ namespace ArcGISPro
                     throw new ArgumentException("point, multipoint, polyline or polygon expected, not " + kind);
             }
 
-            _print($"map: feature {layerName} #{layer.AddFeature(shape)} {kind} {string.Join(" ", points.Select(LonLat))}");
+            _print($"map: feature {layerName} #{layer.AddFeature(shape)} {kind} {string.Join(" / ", parts.Select(part => string.Join(" ", part.Select(LonLat))))}");
         }
 
-        /// <summary>The layer symbol for a kind of feature: blue markers, green lines, yellow areas with a black outline.</summary>
+        /// <summary>
+        /// The layer symbol for a kind of feature: blue markers (in the HSV model, as a user may
+        /// pick them), green lines, yellow areas with a black outline.
+        /// </summary>
         private static CIMSymbol Symbol(string kind)
         {
             CIMMultiLayerSymbol symbol;
             if (kind == "point" || kind == "multipoint")
             {
                 symbol = new CIMPointSymbol();
-                symbol.SymbolLayers.Add(new CIMVectorMarker { Size = 8, Color = new CIMRGBColor { B = 255 } });
+                symbol.SymbolLayers.Add(new CIMVectorMarker { Size = 8, Color = new CIMHSVColor { H = 240, S = 100, V = 100 } });
             }
             else if (kind == "polyline")
             {

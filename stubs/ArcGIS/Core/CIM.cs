@@ -24,6 +24,18 @@ namespace ArcGIS.Core.CIM
         public double B { get; set; }
     }
 
+    /// <summary>
+    /// An HSV colour: hue 0 to 360 degrees, saturation and value 0 to 100.
+    /// </summary>
+    public class CIMHSVColor : CIMColor
+    {
+        public double H { get; set; }
+
+        public double S { get; set; }
+
+        public double V { get; set; }
+    }
+
     #endregion
 
     #region Symbol layers

@@ -204,27 +204,52 @@ namespace ArcGIS.Core.Geometry
         internal Multipart(IEnumerable<IEnumerable<MapPoint>> parts, SpatialReference spatialReference)
             : base(spatialReference)
         {
-            Parts = parts.Select(part => (IReadOnlyList<MapPoint>) part.ToList()).ToList();
+            PartPoints = parts.Select(part => (IReadOnlyList<MapPoint>) part.ToList()).ToList();
         }
 
         /// <summary>The parts, each a list of vertices.</summary>
-        internal IReadOnlyList<IReadOnlyList<MapPoint>> Parts { get; }
+        internal IReadOnlyList<IReadOnlyList<MapPoint>> PartPoints { get; }
+
+        /// <summary>The parts (paths or rings), each with its segments.</summary>
+        public IReadOnlyList<ReadOnlySegmentCollection> Parts =>
+            PartPoints.Select(part => new ReadOnlySegmentCollection(Math.Max(0, part.Count - 1))).ToList();
 
         /// <summary>All vertices of all parts, in order.</summary>
         public ReadOnlyPointCollection Points => new ReadOnlyPointCollection(AllPoints());
 
-        internal override IEnumerable<MapPoint> AllPoints() => Parts.SelectMany(part => part);
+        internal override IEnumerable<MapPoint> AllPoints() => PartPoints.SelectMany(part => part);
+    }
+
+    /// <summary>
+    /// The segments of one part; the stand-in keeps only their number, one fewer than the part's
+    /// vertices.
+    /// </summary>
+    public sealed class ReadOnlySegmentCollection
+    {
+        internal ReadOnlySegmentCollection(int count)
+        {
+            Count = count;
+        }
+
+        public int Count { get; }
     }
 
     /// <summary>
     /// A set of unconnected points.
     /// </summary>
-    public sealed class Multipoint : Multipart
+    public sealed class Multipoint : Geometry
     {
+        private readonly IReadOnlyList<MapPoint> _points;
+
         internal Multipoint(IEnumerable<MapPoint> points, SpatialReference spatialReference)
-            : base(new[] { points }, spatialReference)
+            : base(spatialReference)
         {
+            _points = points.ToList();
         }
+
+        public ReadOnlyPointCollection Points => new ReadOnlyPointCollection(_points);
+
+        internal override IEnumerable<MapPoint> AllPoints() => _points;
     }
 
     /// <summary>

@@ -137,9 +137,9 @@ namespace ArcGIS.Core.Geometry
                 case Multipoint multipoint:
                     return new Multipoint(multipoint.Points.Select(project), to);
                 case Polyline polyline:
-                    return new Polyline(polyline.Parts.Select(part => part.Select(project)), to);
+                    return new Polyline(polyline.PartPoints.Select(part => part.Select(project)), to);
                 case Polygon polygon:
-                    return new Polygon(polygon.Parts.Select(part => part.Select(project)), to);
+                    return new Polygon(polygon.PartPoints.Select(part => part.Select(project)), to);
                 default:
                     throw new NotSupportedException($"Cannot project a {geometry.GetType().Name}.");
             }

@@ -61,7 +61,7 @@ namespace ArcGIS.Desktop.Framework.Contracts
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Stand-in only: raised on the UI thread after the content was created, like WPF's Loaded.</summary>
+        /// <summary>Stand-in only: raised on the UI thread each time the pane shows its content, like WPF's Loaded.</summary>
         public event EventHandler ContentLoaded;
 
         /// <summary>
@@ -84,13 +84,18 @@ namespace ArcGIS.Desktop.Framework.Contracts
         }
 
         /// <summary>
-        /// Shows the pane; on the first activation its content is created and then loaded.
+        /// Shows the pane; on the first activation its content is created. The content is loaded
+        /// each time a hidden pane is shown, as WPF raises Loaded again.
         /// </summary>
         public void Activate()
         {
             if (Content == null && ContentFactory != null)
             {
                 Content = ContentFactory(this);
+            }
+
+            if (!IsVisible && Content != null)
+            {
                 UiThread.Post(() => ContentLoaded?.Invoke(this, EventArgs.Empty));
             }
 

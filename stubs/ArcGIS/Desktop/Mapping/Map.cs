@@ -67,14 +67,14 @@ namespace ArcGIS.Desktop.Mapping
         }
 
         /// <summary>
-        /// Stand-in only: replaces the selection with these features of the layer and broadcasts
+        /// Stand-in only: replaces the selection with these features of these layers and broadcasts
         /// MapSelectionChangedEvent.
         /// </summary>
-        public void SetSelection(FeatureLayer layer, IEnumerable<long> objectIds)
+        public void SetSelection(Dictionary<MapMember, List<long>> selection)
         {
             lock (_layers)
             {
-                _selection = new Dictionary<MapMember, List<long>> { { layer, objectIds.ToList() } };
+                _selection = selection.ToDictionary(entry => entry.Key, entry => entry.Value.ToList());
             }
 
             FrameworkApplication.EventAggregator.GetEvent<MapSelectionChangedEvent>()

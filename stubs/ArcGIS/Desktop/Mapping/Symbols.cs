@@ -1,4 +1,5 @@
 // Stand-in for the ArcGIS Pro SDK (ArcGIS.Desktop.Mapping): factories and extension methods that build and read CIM symbols.
+using System;
 using System.IO;
 using System.Linq;
 using ArcGIS.Core.CIM;
@@ -51,7 +52,7 @@ namespace ArcGIS.Desktop.Mapping
     }
 
     /// <summary>
-    /// Named colours.
+    /// Named colours, and conversion between colour models.
     /// </summary>
     public sealed class ColorFactory
     {
@@ -62,6 +63,25 @@ namespace ArcGIS.Desktop.Mapping
         public static ColorFactory Instance { get; } = new ColorFactory();
 
         public CIMColor RedRGB => new CIMRGBColor { R = 255, G = 0, B = 0 };
+
+        /// <summary>The colour in the RGB model: an RGB colour as it is, an HSV colour converted.</summary>
+        public CIMColor ConvertToRGB(CIMColor color)
+        {
+            if (!(color is CIMHSVColor hsv))
+            {
+                return (CIMRGBColor) color;
+            }
+
+            double value = hsv.V / 100.0 * 255.0;
+            double chroma = value * hsv.S / 100.0;
+            double sector = (hsv.H % 360.0 + 360.0) % 360.0 / 60.0;
+            double second = chroma * (1 - Math.Abs(sector % 2 - 1));
+            double low = value - chroma;
+            double[] rgb = sector < 1 ? new[] { chroma, second, 0 } : sector < 2 ? new[] { second, chroma, 0 }
+                : sector < 3 ? new[] { 0, chroma, second } : sector < 4 ? new[] { 0, second, chroma }
+                : sector < 5 ? new[] { second, 0, chroma } : new[] { chroma, 0, second };
+            return new CIMRGBColor { R = Math.Round(rgb[0] + low), G = Math.Round(rgb[1] + low), B = Math.Round(rgb[2] + low) };
+        }
     }
 
     /// <summary>
