@@ -198,10 +198,12 @@ namespace ArcGisProConnect.Tests
         {
             using (var session = new HostSession())
             {
-                string output = session.Run(new[] { "feature Roads polyline -0.1280,51.5073 -0.1272,51.5076", "feature Far point 2.35,48.85" }
-                    .Concat(HostSession.Login).ToArray());
+                string output = session.Run(new[] { "feature Roads polyline -0.1280,51.5073 -0.1272,51.5076", "feature Far point 2.35,48.85",
+                    "feature Wells point -0.1276,51.5074" }.Concat(HostSession.Login).ToArray());
 
                 Assert.Contains("page: createMyOverlay([[51.5073, -0.128, 51.5076, -0.1272]], \"#008000\", \"2\", \"1.0\", \"#ff0000\", \"0.2\", False, \"true\", \"polylines\")", output);
+                // The host's markers are blue in the HSV model.
+                Assert.Contains("page: createMyOverlay([[51.5074, -0.1276]], \"#0000FF\", \"4\", \"1.0\", \"#0000FF\", \"0.2\", False, \"true\", \"points\")", output);
                 Assert.DoesNotContain("48.85", output.Substring(output.IndexOf("> open", StringComparison.Ordinal)));
                 Assert.Contains("page: RenderAllOverlays()", output);
             }

@@ -91,13 +91,16 @@ namespace ArcGisProConnect.Tests
         {
             using (var session = new HostSession(HostSession.NoUpdateCheck + "<OverlayAll>false</OverlayAll><OverlaySelected>true</OverlaySelected>"))
             {
-                string output = session.Run(new[] { "feature Wells point -0.1276,51.5074", "feature Roads polyline -0.1280,51.5073 -0.1272,51.5076" }
-                    .Concat(HostSession.Login).ToArray(), "select Roads 1");
+                string output = session.Run(new[] { "feature Wells point -0.1276,51.5074", "feature Roads polyline -0.1280,51.5073 -0.1272,51.5076",
+                    "feature Wells point -0.1276,51.5073" }.Concat(HostSession.Login).ToArray(), "select Roads 1", "select Roads 1 Wells 2");
 
-                string selection = After(output, "select");
+                string bothLayers = After(output, "select Roads 1 Wells 2");
+                string selection = After(output.Substring(0, output.Length - bothLayers.Length), "select");
                 Assert.DoesNotContain("createMyOverlay", output.Substring(0, output.IndexOf("> select", StringComparison.Ordinal)));
                 Assert.Contains("\"polylines\")", selection);
                 Assert.DoesNotContain("\"points\")", selection);
+                // Wells #1 is not selected, though Roads #1 is.
+                Assert.Contains("page: createMyOverlay([[51.5073, -0.1276]],", bothLayers);
             }
         }
 
@@ -115,6 +118,18 @@ namespace ArcGisProConnect.Tests
                 // A closed ring of three corners has four points, at the limit; the line has five.
                 Assert.DoesNotContain("\"polylines\")", output);
                 Assert.Contains("\"#000000\", \"1\", \"1.0\", \"#FFFF00\", \"0.0\", False, \"true\", \"polygons\")", output);
+            }
+        }
+
+        [Fact]
+        public void EachPartOfALineIsSentOnItsOwn()
+        {
+            using (var session = new HostSession())
+            {
+                string output = session.Run(new[] { "feature Rails polyline -0.1280,51.5072 -0.1278,51.5073 / -0.1274,51.5073 -0.1272,51.5072" }
+                    .Concat(HostSession.Login).ToArray());
+
+                Assert.Contains("page: createMyOverlay([[51.5072, -0.128, 51.5073, -0.1278], [51.5073, -0.1274, 51.5072, -0.1272]], \"#008000\"", output);
             }
         }
 

@@ -56,7 +56,7 @@ namespace ArcGis_Pro_Connect
     public async Task RenderLayerAnnotationsAsync()
     {
       List<FeatureLayer> layers = new List<FeatureLayer>();
-      List<long> selectedIdList = new List<long>();
+      List<(MapMember Layer, long Id)> selectedIdList = new List<(MapMember Layer, long Id)>();
 
       //
       // Create a list of objectIds that will be filtered (used if RenderSelectionOnly = true)
@@ -80,9 +80,8 @@ namespace ArcGis_Pro_Connect
 
           foreach (long selectedId in item.Value)
           {
-            // Object IDs from all layers are pooled in one list, so an ID selected in one layer
-            // also matches the same ID in another selected layer.
-            selectedIdList.Add(selectedId);
+            // Object IDs are kept with their layer, since the same ID can stand in several layers.
+            selectedIdList.Add((item.Key, selectedId));
           }
         };
       }
@@ -136,7 +135,7 @@ namespace ArcGis_Pro_Connect
                   {
                     long currentOID = feature.GetObjectID();
 
-                    if (!selectedIdList.Contains(currentOID))
+                    if (!selectedIdList.Contains((layer, currentOID)))
                     {
                       continue;
                     }
@@ -175,7 +174,7 @@ namespace ArcGis_Pro_Connect
                     // numbers) is kept and one of 501 points is dropped.
                     if (assembledFeature.Count <= 2 * PointCountLimit)
                     {
-                      features.Add(assembledFeature);
+                      features.AddRange(SplitIntoParts(assembledFeature, geometry as Multipart));
                     }
                   }
                 }
@@ -236,6 +235,29 @@ namespace ArcGis_Pro_Connect
     }
 
     /// <summary>
+    /// One Y, X list a part (path or ring) of a polyline or polygon, so that no line joins one part
+    /// to the next; a point or multipoint stays one list. A part of n segments has n + 1 points.
+    /// </summary>
+    private ArrayList SplitIntoParts(ArrayList latLongs, Multipart multipart)
+    {
+      if (multipart == null)
+      {
+        return new ArrayList() { latLongs };
+      }
+
+      ArrayList parts = new ArrayList();
+      int start = 0;
+      foreach (var part in multipart.Parts)
+      {
+        int count = 2 * (part.Count + 1);
+        parts.Add(new ArrayList(latLongs.GetRange(start, count)));
+        start += count;
+      }
+
+      return parts;
+    }
+
+    /// <summary>
     /// Later symbol layers overwrite values set by earlier ones, so the last fill, stroke or marker
     /// layer in the list decides the result.
     /// </summary>
@@ -293,9 +315,9 @@ namespace ArcGis_Pro_Connect
 
     private string CIMColorToHtmlColor(CIMColor color)
     {
-      // The cast throws for any colour that is not RGB. Example: R=255, G=128, B=0 gives
-      // "#FF8000".
-      var RGBColor = (CIMRGBColor)color;
+      // A colour of another model (HSV, CMYK and so on) is converted to RGB first. Example: R=255,
+      // G=128, B=0 gives "#FF8000".
+      var RGBColor = (CIMRGBColor)ColorFactory.Instance.ConvertToRGB(color);
       int red = (int)RGBColor.R;
       int green = (int)RGBColor.G;
       int blue = (int)RGBColor.B;
