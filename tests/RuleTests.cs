@@ -155,11 +155,15 @@ namespace ArcGisProConnect.Tests
             using (var session = new HostSession())
             {
                 // At 5 m a pixel a thousandth of a degree of longitude is 22 pixels, three are 67.
-                string output = session.Run(HostSession.Login, "pan -0.1300 51.5072", "pan -0.1310 51.5072", "pan -0.1340 51.5072");
+                string output = session.Run(HostSession.Login, "pan -0.1300 51.5072", "pan -0.1310 51.5072", "pan -0.1340 51.5072",
+                    "pan -0.1350 51.5072", "pan -0.1360 51.5072");
 
                 Assert.Contains("page: gotoLocationXY(-0.13, 51.5072)", output);
                 Assert.DoesNotContain("gotoLocationXY(-0.131,", output);
                 Assert.Contains("page: gotoLocationXY(-0.134, 51.5072)", output);
+                // Two small steps add up to more than 25 pixels.
+                Assert.DoesNotContain("gotoLocationXY(-0.135,", output);
+                Assert.Contains("page: gotoLocationXY(-0.136, 51.5072)", output);
             }
         }
 
@@ -174,6 +178,32 @@ namespace ArcGisProConnect.Tests
                 Assert.Contains("pane: ArcGis_Pro_Connect_ViewerDockpane hidden", closed);
                 Assert.Equal(3, closed.Split('\n').Count(line => line.StartsWith("map: overlay removed")));
                 Assert.DoesNotContain("map: overlay ", After(output, "show"));
+            }
+        }
+
+        [Fact]
+        public void APaneShownAgainIsNotNavigatedBackToTheFirstSpot()
+        {
+            using (var session = new HostSession())
+            {
+                string output = session.Run(HostSession.Login, "hide", "open -0.1300 51.5100", "show");
+
+                Assert.Single(output.Split('\n'), line => line.StartsWith("page: navigate"));
+                Assert.Contains("image at 51.510000, -0.130000", After(output, "show"));
+            }
+        }
+
+        [Fact]
+        public void WithNoMapViewErrorsAreLoggedAndOverlaysComeBackWithIt()
+        {
+            using (var session = new HostSession(HostSession.NoUpdateCheck + "<RotateMap>true</RotateMap><SyncImageToMap>false</SyncImageToMap>"))
+            {
+                string output = session.Run(new[] { "feature Roads polyline -0.1280,51.5073 -0.1272,51.5076" }.Concat(HostSession.Login).ToArray(),
+                    "view layout", "page rotate", "select Roads 1", "view map", "select Roads 1");
+
+                // Under Mono an error that leaves an async void method is lost without a trace.
+                Assert.Contains("RotateMapAsync", File.ReadAllText(Path.Combine(session.AppData, "ViewerLog.txt")));
+                Assert.Contains("page: createMyOverlay(", After(output, "view map"));
             }
         }
 

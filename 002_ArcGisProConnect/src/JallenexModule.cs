@@ -328,11 +328,16 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// Subscribes before navigating so the completion event cannot be missed. Each call adds
-        /// another subscription, and only the latest token is stored.
+        /// Subscribes before navigating so the completion event cannot be missed. A subscription
+        /// left from an earlier call is removed first, so one handler checks each page load.
         /// </summary>
         public void NavigateToUrl(string url)
         {
+            if (_pageLoadCompletedSubscriptionToken != null)
+            {
+                PageLoadCompletedEvent.Unsubscribe(_pageLoadCompletedSubscriptionToken);
+            }
+
             _pageLoadCompletedSubscriptionToken = PageLoadCompletedEvent.Subscribe(PageLoadedEventHandler, false);
             ImageViewer.NavigateToUrl(url);
         }
@@ -729,18 +734,25 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// async void with no try/catch: a failure while syncing is not caught here.
+        /// async void: a failure while syncing is caught and logged here, since no caller can.
         /// </summary>
         private async void OnMapViewCameraChanged(MapViewCameraChangedEventArgs args)
         {
-            if (Settings.SyncImageToMap)
+            try
             {
-                var x = args.CurrentCamera.X;
-                var y = args.CurrentCamera.Y;
-                var spatialReference = args.CurrentCamera.SpatialReference;
+                if (Settings.SyncImageToMap)
+                {
+                    var x = args.CurrentCamera.X;
+                    var y = args.CurrentCamera.Y;
+                    var spatialReference = args.CurrentCamera.SpatialReference;
 
-                var mapPoint = await QueuedTask.Run(() => MapPointBuilder.CreateMapPoint(x, y, spatialReference));
-                await MapSynchronizer.SyncImageToMapAsync(mapPoint);
+                    var mapPoint = await QueuedTask.Run(() => MapPointBuilder.CreateMapPoint(x, y, spatialReference));
+                    await MapSynchronizer.SyncImageToMapAsync(mapPoint);
+                }
+            }
+            catch (Exception e)
+            {
+                ProcessUnhandledException(e);
             }
         }
 
@@ -993,8 +1005,8 @@ namespace ArcGis_Pro_Connect
 
         /// <summary>
         /// Second step of the round trip: stores the view port, then asks for the shot polygon.
-        /// Only a null or non-"true" reply ends the round trip here; a "true" reply leaves
-        /// gettingPolygons set so that HaveShotPolygon completes it.
+        /// Only a null or non-"true" reply, or an error, ends the round trip here; a "true" reply
+        /// leaves gettingPolygons set so that HaveShotPolygon completes it.
         /// </summary>
         private void HaveViewPolygon(object sender, EventArgs args)
         {
@@ -1021,6 +1033,7 @@ namespace ArcGis_Pro_Connect
             catch (Exception e)
             {
                 ProcessUnhandledException(e);
+                NotifyViewShotDelegates();
                 gettingPolygons = false;
             }
         }
@@ -1105,39 +1118,46 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// async void: exceptions after the first await are not caught by the callers' try blocks.
-        /// Maps orientation to camera heading in degrees: Normal/NotSet 0, Mirror 180, Clockwise
-        /// 90, CounterClockwise -90.
+        /// async void: the callers' try blocks cannot catch its exceptions, so it catches and logs
+        /// them itself. Maps orientation to camera heading in degrees: Normal/NotSet 0, Mirror
+        /// 180, Clockwise 90, CounterClockwise -90.
         /// </summary>
         private async void RotateMapAsync()
         {
-            if (IsCoordToolActive && Settings.RotateMap)
+            try
             {
-                double heading = 0d;
-                ImageOrientation orientation = ImageViewer.GetImageOrient();
-                switch (orientation)
+                if (IsCoordToolActive && Settings.RotateMap)
                 {
-                    case ImageOrientation.Normal:
-                        heading = 0.0;
-                        break;
-                    case ImageOrientation.Mirror:
-                        heading = 180.0;
-                        break;
-                    case ImageOrientation.Clockwise:
-                        heading = 90.0;
-                        break;
-                    case ImageOrientation.CounterClockwise:
-                        heading = -90.0;
-                        break;
-                    case ImageOrientation.NotSet:
-                        heading = 0.0;
-                        break;
+                    double heading = 0d;
+                    ImageOrientation orientation = ImageViewer.GetImageOrient();
+                    switch (orientation)
+                    {
+                        case ImageOrientation.Normal:
+                            heading = 0.0;
+                            break;
+                        case ImageOrientation.Mirror:
+                            heading = 180.0;
+                            break;
+                        case ImageOrientation.Clockwise:
+                            heading = 90.0;
+                            break;
+                        case ImageOrientation.CounterClockwise:
+                            heading = -90.0;
+                            break;
+                        case ImageOrientation.NotSet:
+                            heading = 0.0;
+                            break;
+                    }
+
+                    var camera = ArcGIS.Desktop.Mapping.MapView.Active.Camera;
+                    camera.Heading = heading;
+
+                    await ArcGIS.Desktop.Mapping.MapView.Active.PanToAsync(camera, default);
                 }
-
-                var camera = ArcGIS.Desktop.Mapping.MapView.Active.Camera;
-                camera.Heading = heading;
-
-                await ArcGIS.Desktop.Mapping.MapView.Active.PanToAsync(camera, default);
+            }
+            catch (Exception e)
+            {
+                ProcessUnhandledException(e);
             }
         }
 
@@ -1166,8 +1186,7 @@ namespace ArcGis_Pro_Connect
 
         /// <summary>
         /// drawingOverlays works as a non-reentrant gate: while a render is awaiting, later calls
-        /// return at once. The gate is reopened only on normal completion, so a render that throws
-        /// leaves it closed.
+        /// return at once. The gate is reopened when the render ends, also when it throws.
         /// </summary>
         private async Task MarkOverlaysAsync(bool renderSelectionOnly)
         {
@@ -1184,19 +1203,24 @@ namespace ArcGis_Pro_Connect
 
             drawingOverlays = false;
 
-            var geom = await GetShotPolygonAsync();
-            var renderer = new LayerAnnotationRenderer(ImageViewer)
+            try
             {
-                Map = ArcGIS.Desktop.Mapping.MapView.Active.Map,
-                SearchGeometry = geom,
-                UseFillColor = Settings.OverlayOpacity,
-                RenderSelectionOnly = renderSelectionOnly,
-                PointCountLimit = Settings.PointCountLimit
-            };
+                var geom = await GetShotPolygonAsync();
+                var renderer = new LayerAnnotationRenderer(ImageViewer)
+                {
+                    Map = ArcGIS.Desktop.Mapping.MapView.Active.Map,
+                    SearchGeometry = geom,
+                    UseFillColor = Settings.OverlayOpacity,
+                    RenderSelectionOnly = renderSelectionOnly,
+                    PointCountLimit = Settings.PointCountLimit
+                };
 
-            await renderer.RenderLayerAnnotationsAsync();
-
-            drawingOverlays = true;
+                await renderer.RenderLayerAnnotationsAsync();
+            }
+            finally
+            {
+                drawingOverlays = true;
+            }
         }
 
         /// <summary>
@@ -1240,8 +1264,10 @@ namespace ArcGis_Pro_Connect
                         gettingPolygons = false;
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    ProcessUnhandledException(e);
+                    NotifyViewShotDelegates();
                     gettingPolygons = false;
                 }
             }

@@ -55,13 +55,11 @@ namespace ArcGis_Pro_Connect
           // Chebyshev distance in pixels: moving from (100,100) to (110,130) gives 30.
           pixelDiff = Math.Max(Math.Abs(previousCenterPixel.X - newCenterPixel.X), Math.Abs(previousCenterPixel.Y - newCenterPixel.Y));
         }
-        // Stored before the threshold check, so small moves still reset the baseline and do not
-        // add up.
-        PreviousMapCenter = mapCenterPoint;
-
-        // Moves of 25 pixels or fewer leave the imagery where it is.
+        // Moves of 25 pixels or fewer leave the imagery where it is. The baseline is the centre the
+        // imagery was last moved to, so small moves add up.
         if (pixelDiff > 25)
         {
+          PreviousMapCenter = mapCenterPoint;
           var latLngCenter = await Converter.MapPointToLatLongAsync(mapCenterPoint);
           module.GoToLocation(latLngCenter);
         }

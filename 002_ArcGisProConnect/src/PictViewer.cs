@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Threading.Tasks;
+using ArcGIS.Core.Events;
 using ArcGIS.Core.Geometry;
 using ArcGIS.Desktop.Framework.Dialogs;
 using ArcGIS.Desktop.Mapping;
@@ -179,7 +180,8 @@ namespace ArcGis_Pro_Connect
 
         /// <summary>
         /// When the view is not loaded yet, navigation waits for ViewerDockpaneLoadedEvent, so the
-        /// URL is opened once the pane loads rather than being dropped.
+        /// URL is opened once the pane loads rather than being dropped; the subscription is kept
+        /// alive until then and removed on that first load, so a later load does not navigate again.
         /// </summary>
         public void NavigateToUrl(string url)
         {
@@ -191,10 +193,12 @@ namespace ArcGis_Pro_Connect
             else
             {
                 _logger.Debug("View is not loaded, subscribing to ViewerDockpaneLoadedEvent.");
-                ViewerDockpaneLoadedEvent.Subscribe((view) =>
+                SubscriptionToken token = null;
+                token = ViewerDockpaneLoadedEvent.Subscribe((view) =>
                 {
+                    ViewerDockpaneLoadedEvent.Unsubscribe(token);
                     view.NavigateToUrl(url);
-                }, false);
+                }, true);
             }
         }
 
