@@ -205,12 +205,13 @@ namespace ArcGis_Pro_Connect
             {
                 panInProgress = true;
                 await MapView.Active.PanToAsync(camera, null);
-                panInProgress = false;
             }
             catch (Exception ex)
             {
                 JallenexModule.Current.ProcessUnhandledException(ex);
             }
+
+            panInProgress = false;
         }
         #endregion
 

@@ -14,9 +14,11 @@ namespace ArcGis_Pro_Connect
         {
             try
             {
-                Form f = new FeedbackForm();
-                f.Activate();
-                f.ShowDialog();
+                using (Form f = new FeedbackForm())
+                {
+                    f.Activate();
+                    f.ShowDialog();
+                }
             }
             catch (Exception ex)
             {

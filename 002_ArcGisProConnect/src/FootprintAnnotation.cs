@@ -113,7 +113,10 @@ namespace ArcGis_Pro_Connect
         private CIMMarker LoadLocationMarkerImage()
         {
             var markerFilePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + ".png";
-            Properties.Resources.location_marker_east.Save(markerFilePath);
+            using (var markerImage = Properties.Resources.location_marker_east)
+            {
+                markerImage.Save(markerFilePath);
+            }
 
             return SymbolFactory.Instance.ConstructMarkerFromFile(markerFilePath);
         }

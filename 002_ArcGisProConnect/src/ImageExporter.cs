@@ -16,8 +16,8 @@ namespace ArcGis_Pro_Connect
   public class ImageExporter : IImageExporter
   {
     /// <summary>
-    /// async void: callers cannot await this, and any exception inside the try is swallowed, so a
-    /// failed export only shows as a progress bar that stops at 50 or 60.
+    /// async void: callers cannot await this, and any exception inside the try is logged and goes
+    /// no further, so a failed export shows as a progress bar that stops at 50 or 60.
     /// </summary>
     public async void ExportImage(string imageName, string imageUrl)
     {
@@ -60,6 +60,7 @@ namespace ArcGis_Pro_Connect
       }
       catch (Exception e)
       {
+        module.ProcessUnhandledException(e);
       }
     }
 
