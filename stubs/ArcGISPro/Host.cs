@@ -83,9 +83,10 @@ namespace ArcGISPro
                         .Select(part => part.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Point).ToList()).ToList());
                     break;
                 case "select":
-                    _map.SetSelection(Enumerable.Range(0, args.Length / 2).ToDictionary(i => (MapMember) _featureLayers[args[2 * i]],
-                        i => new List<long> { long.Parse(args[2 * i + 1], CultureInfo.InvariantCulture) }));
-                    _print($"map: selected {string.Join(", ", Enumerable.Range(0, args.Length / 2).Select(i => $"{args[2 * i]} #{args[2 * i + 1]}"))}");
+                    var selection = Enumerable.Range(0, args.Length / 2).ToDictionary(i => (MapMember) _featureLayers[args[2 * i]],
+                        i => new List<long> { long.Parse(args[2 * i + 1], CultureInfo.InvariantCulture) });
+                    _map.SetSelection(selection);
+                    _print($"map: selected {string.Join(", ", selection.Select(entry => $"{entry.Key.Name} #{entry.Value[0]}"))}");
                     break;
                 case "view":
                     MapView.Active = args[0] == "map" ? _mapView : null;
