@@ -219,10 +219,10 @@ namespace ArcGis_Pro_Connect
         private void GetCustomCursor()
         {
             Type type = typeof(CoordTool);
-            Stream cursorSteam = type.Assembly.GetManifestResourceStream(type, "CoordTool.cur");
-            if (cursorSteam != null)
+            Stream cursorStream = type.Assembly.GetManifestResourceStream(type, "CoordTool.cur");
+            if (cursorStream != null)
             {
-                CustomCursor = new Cursor(cursorSteam);
+                CustomCursor = new Cursor(cursorStream);
             }
         }
 

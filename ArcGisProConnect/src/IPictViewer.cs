@@ -33,7 +33,7 @@ namespace ArcGis_Pro_Connect
         /// <summary>
         /// The int arguments are passed on unchanged.
         /// </summary>
-        object SetContours(string units, string majorDistance, string majorColor, int magicNumber1, string minorDistance, string minorColor, int magicNumber2);
+        object SetContours(string units, string majorDistance, string majorColor, int majorLineWidth, string minorDistance, string minorColor, int minorLineWidth);
         object ShowContours();
         object HideContours();
         object ShowCompass();

@@ -38,7 +38,7 @@ namespace ArcGis_Pro_Connect
 
         private readonly HttpWrapper _httpWrapper = new HttpWrapper();
         private DateTime getPolyTime = DateTime.Now;
-        private bool drawingOverlays = true;
+        private bool canDrawOverlays = true;
         private string panTool = "PanTool";
 
         private List<string> measurementTools = new List<string>()
@@ -1185,7 +1185,7 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// drawingOverlays works as a non-reentrant gate: while a render is awaiting, later calls
+        /// canDrawOverlays works as a non-reentrant gate: while a render is awaiting, later calls
         /// return at once. The gate is reopened when the render ends, also when it throws.
         /// </summary>
         private async Task MarkOverlaysAsync(bool renderSelectionOnly)
@@ -1196,12 +1196,12 @@ namespace ArcGis_Pro_Connect
                 return;
             }
 
-            if (!drawingOverlays)
+            if (!canDrawOverlays)
             {
                 return;
             }
 
-            drawingOverlays = false;
+            canDrawOverlays = false;
 
             try
             {
@@ -1219,7 +1219,7 @@ namespace ArcGis_Pro_Connect
             }
             finally
             {
-                drawingOverlays = true;
+                canDrawOverlays = true;
             }
         }
 

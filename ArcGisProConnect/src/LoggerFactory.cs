@@ -11,7 +11,7 @@ namespace ArcGis_Pro_Connect
     private const string LoggerName = "ViewerLog";
     private const string LogFileName = "ViewerLog.txt";
 
-    private static bool loggingInititalized = false;
+    private static bool loggingInitialized = false;
 
     /// <summary>
     /// Each call returns a new wrapper around the same named NLog logger.
@@ -38,7 +38,7 @@ namespace ArcGis_Pro_Connect
     {
       // The static flag makes the configuration run once per process, even across several factory
       // instances.
-      if (!loggingInititalized)
+      if (!loggingInitialized)
       {
         NLog.Config.LoggingConfiguration config = new NLog.Config.LoggingConfiguration();
 
@@ -49,7 +49,7 @@ namespace ArcGis_Pro_Connect
 
         LogManager.Configuration = config;
 
-        loggingInititalized = true;
+        loggingInitialized = true;
       }
       else
       {

@@ -74,7 +74,7 @@ namespace ArcGis_Pro_Connect
       SyncInProgress = false;
     }
 
-    public async Task SyncMapToImageAsync(MapPoint mapCenterPoint)
+    public async Task SyncMapToImageAsync(MapPoint imageCenterPoint)
     {
       if (SyncInProgress)
       {
@@ -85,7 +85,7 @@ namespace ArcGis_Pro_Connect
 
       try
       {
-        await MapView.Active.PanToAsync(mapCenterPoint);
+        await MapView.Active.PanToAsync(imageCenterPoint);
       }
       catch (Exception e)
       {

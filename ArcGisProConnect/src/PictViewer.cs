@@ -169,13 +169,13 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// The two int values are sent as strings, like the other contour options.
+        /// The two line widths are sent as strings, like the other contour options.
         /// </summary>
-        public object SetContours(string units, string majorDistance, string majorColor, int magicNumber1, string minorDistance, string minorColor,
-            int magicNumber2)
+        public object SetContours(string units, string majorDistance, string majorColor, int majorLineWidth, string minorDistance, string minorColor,
+            int minorLineWidth)
         {
-            return ExecuteBrowserScript(SetContoursScript, units, majorDistance, majorColor, magicNumber1.ToString(), minorDistance, minorColor,
-                magicNumber2.ToString());
+            return ExecuteBrowserScript(SetContoursScript, units, majorDistance, majorColor, majorLineWidth.ToString(), minorDistance, minorColor,
+                minorLineWidth.ToString());
         }
 
         /// <summary>
