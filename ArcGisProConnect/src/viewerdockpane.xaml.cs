@@ -45,7 +45,8 @@ namespace ArcGis_Pro_Connect
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             // The return code is ignored, so a failed call leaves loading to go on unchanged.
-            CoInternetSetFeatureEnabled(12, 2, false);
+            CoInternetSetFeatureEnabled((uint) WebBrowserSettings.BrowserFeatureList.FEATURE_RESTRICT_FILEDOWNLOAD,
+                (uint) WebBrowserSettings.SettingType.SET_FEATURE_ON_PROCESS, false);
             _logger.Debug("Image viewer dockpane loaded");
 
             // Assumes DataContext is already a ViewerDockpaneViewModel when Loaded fires; any
