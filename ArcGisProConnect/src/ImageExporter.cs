@@ -34,7 +34,7 @@ namespace ArcGis_Pro_Connect
       // The folder name comes from the first 8 characters of the image name plus "-WHS"; a name
       // shorter than 8 characters makes Substring throw before the try block.
       string imageFileDirectory = Path.Combine(appData, "CyviRel", "ArcGISPro", string.Format("{0}-WHS", imageName.Substring(0, 8)));
-      string imageFilePath = Path.Combine(imageFileDirectory, displayableName); ;
+      string imageFilePath = Path.Combine(imageFileDirectory, displayableName);
 
       try
       {
@@ -210,7 +210,7 @@ namespace ArcGis_Pro_Connect
     {
       // Layer creation must run on the ArcGIS Pro main CIM thread, which is why it goes through
       // QueuedTask.Run.
-      RasterLayer rasterLayer = await QueuedTask.Run(() =>
+      return await QueuedTask.Run(() =>
       {
         try
         {
@@ -226,8 +226,6 @@ namespace ArcGis_Pro_Connect
 
         return null;
       });
-
-      return rasterLayer;
     }
   }
 }

@@ -306,7 +306,7 @@ namespace ArcGis_Pro_Connect
                 if (isNewVersionAvailable)
                 {
                     string latestVersion = await updateChecker.GetLatestVersionAsync();
-                    SettingsForm.SetNewVersionAvailableResponse(string.Format("{0}", latestVersion));
+                    SettingsForm.SetNewVersionAvailableResponse(latestVersion);
                 }
                 else
                 {
@@ -1049,8 +1049,7 @@ namespace ArcGis_Pro_Connect
 
                 if (!string.IsNullOrWhiteSpace(strShotPolygon))
                 {
-                    Polyline polyline = await LatLongPairsToPolylineAsync(strShotPolygon);
-                    Polyline imagePolygon = polyline;
+                    Polyline imagePolygon = await LatLongPairsToPolylineAsync(strShotPolygon);
                     await _footprintAnnotation.SetImagePolygonAsync(new PolylineProxy(imagePolygon));
                     poly = imagePolygon;
                     await ZoomToPolygonAsync(poly);
@@ -1058,8 +1057,7 @@ namespace ArcGis_Pro_Connect
 
                 if (!string.IsNullOrWhiteSpace(strViewPort))
                 {
-                    Polyline polyline = await LatLongPairsToPolylineAsync(strViewPort);
-                    Polyline viewPolygon = polyline;
+                    Polyline viewPolygon = await LatLongPairsToPolylineAsync(strViewPort);
                     // The center of the view polyline's extent is the point the map is moved to
                     // when map-to-image sync is on.
                     MapPoint centerPoint = GetPolylineCenter(viewPolygon);
@@ -1285,9 +1283,8 @@ namespace ArcGis_Pro_Connect
         /// </summary>
         private async Task<Geometry> GetShotPolygonAsync(ILayer layer = null)
         {
-            var newPoly = await LatLongPairsToPolygonAsync(strShotPolygon, layer);
-            this.poly = newPoly;
-            return this.poly;
+            poly = await LatLongPairsToPolygonAsync(strShotPolygon, layer);
+            return poly;
         }
 
         private void NotifyViewShotDelegates()

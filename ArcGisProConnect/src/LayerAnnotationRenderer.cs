@@ -83,7 +83,7 @@ namespace ArcGis_Pro_Connect
             // Object IDs are kept with their layer, since the same ID can stand in several layers.
             selectedIdList.Add((item.Key, selectedId));
           }
-        };
+        }
       }
       else
       {

@@ -38,12 +38,11 @@ namespace ArcGis_Pro_Connect
                 {
                     var mapPointLocation = MapView.Active.MapToScreen(mapPoint);
                     // The casts truncate toward zero, so 12.9 becomes pixel 12 and -0.5 becomes 0.
-                    var coordinates = new Coord2D<int>
+                    return new Coord2D<int>
                     {
                         X = (int)mapPointLocation.X,
                         Y = (int)mapPointLocation.Y
                     };
-                    return coordinates;
                 });
         }
 
@@ -87,8 +86,8 @@ namespace ArcGis_Pro_Connect
             //use the layer spatial reference if we can
             MapPoint projectedMapPoint = null;
             ArcGIS.Core.Geometry.SpatialReference spatialReference = null;
-            LayerProxy lp = layer as LayerProxy;
-            if (lp != null && lp.HasTarget())
+            LayerProxy layerProxy = layer as LayerProxy;
+            if (layerProxy != null && layerProxy.HasTarget())
             {
                 spatialReference = await QueuedTask.Run(() =>
                 {
