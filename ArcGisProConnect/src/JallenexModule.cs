@@ -62,7 +62,7 @@ namespace ArcGis_Pro_Connect
         private IMapSynchronizer mapSynchronizer;
         private UI.ProgressBarForm progressBar;
         private bool gettingPolygons;
-        private bool imageLoadedHandler;
+        private bool imageLoadedHandlerAttached;
         private string strShotPolygon;
         private string strViewPort;
         private Geometry poly;
@@ -274,18 +274,18 @@ namespace ArcGis_Pro_Connect
                     {
                         var messageBox = new UI.CustomMessageBox();
                         string latestVersion = await updateChecker.GetLatestVersionAsync();
-                        string ver = $"{Properties.Resources.NewVersion} {latestVersion}";
-                        messageBox.msglabel1.Text = $"{Properties.Resources.NewVersionAvailable1}\n\n{ver}";
-                        string msg2 = string.Format(Properties.Resources.HowToUpgrade,
+                        string newVersion = $"{Properties.Resources.NewVersion} {latestVersion}";
+                        messageBox.msglabel1.Text = $"{Properties.Resources.NewVersionAvailable1}\n\n{newVersion}";
+                        string msgLabel2Text = string.Format(Properties.Resources.HowToUpgrade,
                             Properties.Resources.ContactPhone, Properties.Resources.DownloadLink);
                         // Finds the link by taking the text from "http" up to the next space, so
                         // the formatted message must have a space after the link; otherwise the
                         // computed length is negative.
-                        int i1 = msg2.IndexOf("http", StringComparison.OrdinalIgnoreCase);
-                        int len = msg2.IndexOf(" ", i1, StringComparison.OrdinalIgnoreCase) - i1;
+                        int indexLink = msgLabel2Text.IndexOf("http", StringComparison.OrdinalIgnoreCase);
+                        int lengthLink = msgLabel2Text.IndexOf(" ", indexLink, StringComparison.OrdinalIgnoreCase) - indexLink;
 
-                        messageBox.msglabel2.Text = msg2;
-                        messageBox.msglabel2.Links.Add(i1, len, Properties.Resources.DownloadLink);
+                        messageBox.msglabel2.Text = msgLabel2Text;
+                        messageBox.msglabel2.Links.Add(indexLink, lengthLink, Properties.Resources.DownloadLink);
                         messageBox.ShowDialog();
                     }
                 }
@@ -535,8 +535,8 @@ namespace ArcGis_Pro_Connect
         }
 
         /// <summary>
-        /// The image-loaded handler is attached only once, guarded by imageLoadedHandler, so it
-        /// stays subscribed for every later polygon notification rather than removing itself.
+        /// The image-loaded handler is attached only once, guarded by imageLoadedHandlerAttached, so
+        /// it stays subscribed for every later polygon notification rather than removing itself.
         /// gettingPolygons is cleared first so a new image always starts a fresh request.
         /// </summary>
         public void ImageLoadedEvent(object sender, EventArgs args)
@@ -544,9 +544,9 @@ namespace ArcGis_Pro_Connect
             try
             {
                 gettingPolygons = false;
-                if (!imageLoadedHandler)
+                if (!imageLoadedHandlerAttached)
                 {
-                    imageLoadedHandler = true;
+                    imageLoadedHandlerAttached = true;
                     RaiseViewShotPolyEvent += ImageNavImageLoadedEventHandler;
                 }
 

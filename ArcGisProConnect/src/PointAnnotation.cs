@@ -58,9 +58,9 @@ namespace ArcGis_Pro_Connect
             _angle = angle;
             if (SymbolReference != null && SymbolReference.IsProxyWithTarget())
             {
-                var point = (CIMPointSymbol)SymbolReference.GetProxyTarget().Symbol;
-                if (point == null) return;
-                point.SetAngle(_angle);
+                var pointSymbol = (CIMPointSymbol)SymbolReference.GetProxyTarget().Symbol;
+                if (pointSymbol == null) return;
+                pointSymbol.SetAngle(_angle);
             }
         }
 
